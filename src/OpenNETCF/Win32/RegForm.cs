@@ -143,7 +143,7 @@ public class RegForm : System.Windows.Forms.Form
 			// RegForm
 			// 
 			this.BackColor = System.Drawing.Color.LightGray;
-			this.ClientSize = new System.Drawing.Size(216, 104);
+			this.ClientSize = new System.Drawing.Size(216, 140);
 			this.ControlBox = false;
 			this.Controls.Add(this.label2);
 			this.Controls.Add(this.CancelButton);
