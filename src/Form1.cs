@@ -351,6 +351,9 @@ public class Form1 : System.Windows.Forms.Form
                     httpResponse.Close();
                     
                     Bitmap bmp = new Bitmap(ms);
+                    // Under Mono, bytes that are not an image can give a broken Bitmap rather than an
+                    // ArgumentException. Reading its width raises it here, before the picture box holds it.
+                    int width = bmp.Width;
                     pictureBox1.SizeMode = PictureBoxSizeMode.StretchImage;
                     pictureBox1.Image = bmp;
 
