@@ -292,6 +292,7 @@ public class Form1 : System.Windows.Forms.Form
             {
                 led.setLED(2);  // set LED to amber
                 led.Refresh();
+                HttpWebResponse httpResponse = null;
 
 		try
                 {
@@ -299,7 +300,7 @@ public class Form1 : System.Windows.Forms.Form
 				httpRequest.UserAgent = "MSIE";  // masquerade as MSIE
                     httpRequest.Timeout = 10000;
 
-                    HttpWebResponse httpResponse = (HttpWebResponse)httpRequest.GetResponse();
+                    httpResponse = (HttpWebResponse)httpRequest.GetResponse();
 
                     Stream responseStream = httpResponse.GetResponseStream();
                     // ContentLength is -1 when the server sends no length. The else branch handles
@@ -354,12 +355,19 @@ public class Form1 : System.Windows.Forms.Form
                     // Under Mono, bytes that are not an image can give a broken Bitmap rather than an
                     // ArgumentException. Reading its width raises it here, before the picture box holds it.
                     int width = bmp.Width;
-                    pictureBox1.SizeMode = PictureBoxSizeMode.StretchImage;
-                    pictureBox1.Image = bmp;
+                    // The picture box belongs to the UI thread, so the image is handed over through
+                    // Invoke, and the one it replaces is released there.
+                    pictureBox1.Invoke(new EventHandler(delegate
+                    {
+                        Image old = pictureBox1.Image;
+                        pictureBox1.SizeMode = PictureBoxSizeMode.StretchImage;
+                        pictureBox1.Image = bmp;
+                        old.Dispose();
 
-                    // clear status bar
-			status = 0;
-                    pictureBox1.Refresh();
+                        // clear status bar
+                        status = 0;
+                        pictureBox1.Refresh();
+                    }));
 
 			/////////    Timer   /////////////
                     if (interval > 0)
@@ -369,6 +377,12 @@ public class Form1 : System.Windows.Forms.Form
                     }
 
                     i = interval;
+                    // With no delay the countdown below does not run, so a save is done here.
+                    if (i == 0 && record)
+                    {
+                        SaveIt();
+                        record = false;
+                    }
 
                     // Counts down one second per pass, so a change of state is noticed within
                     // about a second.
@@ -397,10 +411,7 @@ public class Form1 : System.Windows.Forms.Form
                         i--;
                     }
                     // turn off update flag
-                    if (running & refresh)
-                        running = false;
-                    else
-                        refresh = false;
+                    refresh = false;
                     /////////////////////////
 
                 }
@@ -477,6 +488,12 @@ public class Form1 : System.Windows.Forms.Form
                     led.setLED(1);  // set LED to grey
                     led.Refresh();
                 }
+                finally
+                {
+                    // also when a read fails, so the connection is not kept
+                    if (httpResponse != null)
+                        httpResponse.Close();
+                }
             }
         }
     }     
@@ -494,10 +511,8 @@ public class Form1 : System.Windows.Forms.Form
             DateTime dt = DateTime.Now;
 		string fmt = "yyMMdd-HHmmss";
             string dtStr = dt.ToString(fmt, DateTimeFormatInfo.InvariantInfo);
-            FileStream fs = new FileStream("\\My Documents\\WorldCam\\WCV_" + dtStr + ".jpg", FileMode.Create);
-               
-            fs.Write(inBuf, 0, inBuf.Length);
-            fs.Close();
+            // Writes nothing when no image has come yet, and closes the file when a write fails.
+            File.WriteAllBytes("\\My Documents\\WorldCam\\WCV_" + dtStr + ".jpg", inBuf);
         }
         catch (Exception e)
         {

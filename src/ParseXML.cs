@@ -26,13 +26,6 @@ public class ParseXML
 			string url = "http://presets.example/servlet/UpdatePresets?date="+fileDate;
 			HttpWebRequest request = (HttpWebRequest)WebRequest.Create(url);
 			HttpWebResponse response = (HttpWebResponse)request.GetResponse();
-			if((int)response.StatusCode == 200)
-			{
-				Console.WriteLine("Good");
-				theForm.webcams.MenuItems.Clear();
-				theForm.nameUrl.Clear();
-				theForm.webcams.MenuItems.Add(theForm.favorites);
-			}
 		
 			Stream receiveStream = response.GetResponseStream();
 			StreamReader readStream = new StreamReader(receiveStream);
@@ -41,6 +34,7 @@ public class ParseXML
 			string buffer=null;
 			while((line = readStream.ReadLine()) != null)
 				buffer += line;
+			readStream.Close();
 
 			XmlDocument doc = new XmlDocument(); 
 			doc.XmlResolver = null;
@@ -49,6 +43,15 @@ public class ParseXML
 						
 			date = root.GetAttribute("date");
 			fileDate = long.Parse(date);
+
+			// the menus are cleared only once the answer has been read as presets
+			if((int)response.StatusCode == 200)
+			{
+				Console.WriteLine("Good");
+				theForm.webcams.MenuItems.Clear();
+				theForm.nameUrl.Clear();
+				theForm.webcams.MenuItems.Add(theForm.favorites);
+			}
 
 			XmlNodeList eList = doc.GetElementsByTagName("country");
 			foreach(XmlElement el in eList){
@@ -88,15 +91,23 @@ public class ParseXML
 				theForm.pictureBox1.Refresh();
 			}
 		}
+		catch(Exception e)
+		{
+			// an answer that is not presets, or presets that can't be saved
+			Console.WriteLine(e);
+			Form1.status = 12;
+			theForm.pictureBox1.Refresh();
+		}
 	}
 
 	public void readPresets(){
 	
 		//read local XML file first. If that fails, read in resource file.
 	  
+		XmlTextReader textReader = null;
 		try{
 			
-		 	XmlTextReader textReader  = new XmlTextReader("\\My Documents\\WorldCam\\presets.xml");
+		 	textReader  = new XmlTextReader("\\My Documents\\WorldCam\\presets.xml");
 			textReader.XmlResolver = null;
 			textReader.WhitespaceHandling = WhitespaceHandling.None;
 
@@ -134,7 +145,13 @@ public class ParseXML
 		textReader.Close();
 		}
 		catch(Exception){//parse resource file	
-			XmlTextReader textReader  = new XmlTextReader(asm.GetManifestResourceStream("presets.xml"));
+			if(textReader != null)
+				textReader.Close();
+			// drop what the local file added before it failed
+			theForm.webcams.MenuItems.Clear();
+			theForm.nameUrl.Clear();
+			theForm.webcams.MenuItems.Add(theForm.favorites);
+			textReader  = new XmlTextReader(asm.GetManifestResourceStream("presets.xml"));
 			textReader.WhitespaceHandling = WhitespaceHandling.None;
 
 			

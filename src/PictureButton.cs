@@ -73,7 +73,8 @@ using System.Drawing.Imaging;
 			{
 
 				SizeF size = e.Graphics.MeasureString(Text, Font);
-				e.Graphics.DrawString(Text, Font, new SolidBrush(ForeColor), (ClientSize.Width-size.Width) / 2, (ClientSize.Height-size.Height) / 2);
+				using (SolidBrush brush = new SolidBrush(ForeColor))
+					e.Graphics.DrawString(Text, Font, brush, (ClientSize.Width-size.Width) / 2, (ClientSize.Height-size.Height) / 2);
 			}
 		
 

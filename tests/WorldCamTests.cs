@@ -100,14 +100,17 @@ public class WorldCamTests : IDisposable
 		// The countdown runs with the LED at 0, then the next fetch follows.
 		WaitFor(() => Field<Label>(form, "timerLbl").Text == "3" && Led() == 0);
 		WaitFor(() => served == 3);
+		// A refresh while playing fetches at once and playing goes on.
+		Click(Field<PictureButton>(form, "refreshBtn"));
+		WaitFor(() => served == 5);
 		Click(Field<PictureButton>(form, "stopBtn"));
 		WaitFor(() => Led() == 1);
 		Pump(6000);
-		Assert.Equal(3, served);
+		Assert.Equal(5, served);
 		Click(Field<PictureButton>(form, "refreshBtn"));
-		WaitFor(() => served == 4 && Led() == 1);
+		WaitFor(() => served == 6 && Led() == 1);
 		Pump(6000);
-		Assert.Equal(4, served);
+		Assert.Equal(6, served);
 	}
 
 	[Fact]
@@ -251,12 +254,28 @@ public class WorldCamTests : IDisposable
 	}
 
 	[Fact]
-	public void UpdateWithNoServerSaysTryLater()
+	public void UpdateWithNoServerOrAnAnswerThatIsNotPresetsSaysTryLaterAndKeepsThePresets()
 	{
 		Start();
 		WebRequest.DefaultWebProxy = new WebProxy("127.0.0.1", FreePort());
 		Menu("File", "Update").PerformClick();
 		Assert.Equal(12, Form1.status);
+		TcpListener proxy = new TcpListener(IPAddress.Loopback, 0);
+		proxy.Start();
+		proxy.BeginAcceptTcpClient(delegate(IAsyncResult result)
+		{
+			using (TcpClient client = proxy.EndAcceptTcpClient(result))
+			{
+				client.GetStream().Read(new byte[4096], 0, 4096);
+				byte[] answer = Encoding.ASCII.GetBytes("HTTP/1.0 200 OK\r\n\r\nnot presets");
+				client.GetStream().Write(answer, 0, answer.Length);
+			}
+		}, null);
+		WebRequest.DefaultWebProxy = new WebProxy("127.0.0.1", ((IPEndPoint)proxy.LocalEndpoint).Port);
+		Menu("File", "Update").PerformClick();
+		proxy.Stop();
+		Assert.Equal(12, Form1.status);
+		Assert.Equal(new[] { "Favorites", "Norway", "Japan" }, Texts(Menu("Webcams")));
 	}
 
 	void Start()
