@@ -342,7 +342,6 @@ public class Form1 : System.Windows.Forms.Form
                         }
                         // inBuf keeps the raw downloaded bytes so SaveIt can write the exact file
                         // without re-encoding the bitmap.
-                        inBuf = new byte[ms.Length]; 
                         inBuf = ms.ToArray();
                         // Rewind so the Bitmap constructor reads from the start of the stream.
                         ms.Position = 0;
@@ -415,9 +414,8 @@ public class Form1 : System.Windows.Forms.Form
                     /////////////////////////
 
                 }
-                catch (UriFormatException ufe)
+                catch (UriFormatException)
                 {
-			ufe.ToString();
 			Console.WriteLine("UFE");
                     status = 3;
                     pictureBox1.Refresh();
@@ -569,7 +567,7 @@ public class Form1 : System.Windows.Forms.Form
 
 
         }
-        catch (IOException ioe)
+        catch (IOException)
         {
             Console.WriteLine("No Favorites found");
         }
@@ -771,7 +769,7 @@ public class Form1 : System.Windows.Forms.Form
     void presets_Click(object sender, EventArgs e)
     {
         MenuItem item = (MenuItem)sender;
-        string thishttp = "http://" + (string)nameUrl[item.Text];
+        string thishttp = "http://" + nameUrl[item.Text];
 	    status = 1;
             pictureBox1.Refresh();
         uri = thishttp;

@@ -45,7 +45,7 @@ public class ParseXML
 			fileDate = long.Parse(date);
 
 			// the menus are cleared only once the answer has been read as presets
-			if((int)response.StatusCode == 200)
+			if(response.StatusCode == HttpStatusCode.OK)
 			{
 				Console.WriteLine("Good");
 				theForm.webcams.MenuItems.Clear();
