@@ -48,7 +48,7 @@ public class Form1 : System.Windows.Forms.Form
 	 private int interval = 1;
 	 private string[] title = new string[20];
 	private	 string[] url = new string[20];
-	 private string[] temp = new string[2];
+	 private string[] fields = new string[2];
 	 private string uri = "http://";
 	 public MyPictureBox pictureBox1;
     Label timerLbl;
@@ -69,7 +69,7 @@ public class Form1 : System.Windows.Forms.Form
     bool record;
     byte [] inBuf;
     int bytesToRead;
-    int i;
+    int secondsLeft;
     MemoryStream ms;
     Assembly asm;
 
@@ -375,9 +375,9 @@ public class Form1 : System.Windows.Forms.Form
                         led.Refresh();
                     }
 
-                    i = interval;
+                    secondsLeft = interval;
                     // With no delay the countdown below does not run, so a save is done here.
-                    if (i == 0 && record)
+                    if (secondsLeft == 0 && record)
                     {
                         SaveIt();
                         record = false;
@@ -385,7 +385,7 @@ public class Form1 : System.Windows.Forms.Form
 
                     // Counts down one second per pass, so a change of state is noticed within
                     // about a second.
-                    while (i > 0)
+                    while (secondsLeft > 0)
                     {
                         // stop timer if something goes wrong
 		            if (!running | status == 1  | status == 13 | refresh)
@@ -397,7 +397,7 @@ public class Form1 : System.Windows.Forms.Form
                         }
                         // The label belongs to the UI thread, so this update is marshalled through
                         // Invoke.
-                        timerLbl.Invoke(new EventHandler(SetStatus));
+                        timerLbl.Invoke(new EventHandler(SetTimerLabel));
 				// if record is flagged then save the image
                         if (record)
                         {
@@ -407,7 +407,7 @@ public class Form1 : System.Windows.Forms.Form
                             pictureBox1.Refresh();
                         }
                         Thread.Sleep(1000);
-                        i--;
+                        secondsLeft--;
                     }
                     // turn off update flag
                     refresh = false;
@@ -518,9 +518,9 @@ public class Form1 : System.Windows.Forms.Form
         }
     }
 
-    void SetStatus(object sender, EventArgs e)
+    void SetTimerLabel(object sender, EventArgs e)
     {
-        timerLbl.Text = i.ToString();
+        timerLbl.Text = secondsLeft.ToString();
     }
 
     protected override void Dispose(bool disposing) 
@@ -542,11 +542,11 @@ public class Form1 : System.Windows.Forms.Form
             string input = null;
             while ((input = sr.ReadLine()) != null)
             {
-		    temp = input.Split(new Char[] { ',' });
-                if (temp.Length < 2 || count >= title.Length)
+		    fields = input.Split(new Char[] { ',' });
+                if (fields.Length < 2 || count >= title.Length)
                     continue;
-                title[count] = temp[0];
-                url[count] = temp[1];
+                title[count] = fields[0];
+                url[count] = fields[1];
                 count++;
             }
 
@@ -603,7 +603,7 @@ public class Form1 : System.Windows.Forms.Form
     /// <summary>
     /// Clearing run lets the worker's outer loop finish.
     /// </summary>
-    protected override void OnClosed(EventArgs eventg)
+    protected override void OnClosed(EventArgs e)
     {
         running = false;
         run = false;
